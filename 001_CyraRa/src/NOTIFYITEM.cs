@@ -3,6 +3,7 @@
  * to native code. NOTIFYITEM_Writable copies a NOTIFYITEM and turns its two strings into COM task
  * memory pointers. IconStreamsItem holds a fixed-size record whose path bytes have their letters
  * rotated, and ExePath rotates them back into a readable string.
+ * NOTIFYITEM is a tray item as the tray reports it, and NOTIFYITEM_PREFERENCE its show preference.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -10,6 +11,27 @@ using System.Runtime.InteropServices;
 namespace CyraRa
 {
     #region COM interface publicization
+    public enum NOTIFYITEM_PREFERENCE
+    {
+        PREFERENCE_SHOW_WHEN_ACTIVE = 0,
+        PREFERENCE_SHOW_NEVER = 1,
+        PREFERENCE_SHOW_ALWAYS = 2
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct NOTIFYITEM
+    {
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string exe_name;
+        [MarshalAs(UnmanagedType.LPWStr)]
+        public string tip;
+        public IntPtr icon;
+        public IntPtr hwnd;
+        public NOTIFYITEM_PREFERENCE preference;
+        public uint id;
+        public Guid guid;
+    }
+
     // Must be public for Marshal.SizeOf()
     public struct NOTIFYITEM_Writable
     {
