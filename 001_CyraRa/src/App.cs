@@ -58,6 +58,12 @@ namespace CyraRa
         readonly string namedPipeIdentifier;
         readonly int parentProcessPid;
 
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
         public App()
         {
             BlobCache.ApplicationName = "Slack";

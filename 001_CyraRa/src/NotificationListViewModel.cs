@@ -7,8 +7,10 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using ReactiveUI;
+using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
@@ -27,6 +29,14 @@ namespace CyraRa
 
         public DisplayChoice DisplayChoice => displayChoice.Value;
         private ObservableAsPropertyHelper<DisplayChoice> displayChoice;
+
+        /// <summary>
+        /// Yields when a removal leaves no notification visible.
+        /// </summary>
+        public IObservable<Unit> ShouldQuit
+        {
+            get; protected set;
+        }
 
         //*** CREATION / DESTRUCTION ***
         public NotificationListViewModel()
@@ -57,6 +67,9 @@ namespace CyraRa
                 {
                     VisibleNotifications.Remove(x.Item1);
                 });
+            ShouldQuit = VisibleNotifications.Changed
+                .Where(x => x.Action == NotifyCollectionChangedAction.Remove && VisibleNotifications.Count == 0)
+                .Select(_ => Unit.Default);
 
 
 

@@ -34,7 +34,7 @@ namespace CyraRa
             // the view deactivates.
             this.WhenActivated(onActivated);
         }
-        static public readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel ", typeof(NotificationViewModel), typeof(NotificationView), new PropertyMetadata(null));
+        static public readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof(NotificationViewModel), typeof(NotificationView), new PropertyMetadata(null));
         public NotificationViewModel ViewModel  {
             get { return (NotificationViewModel)GetValue(ViewModelProperty); }
             set { SetValue(ViewModelProperty, value); }
