@@ -154,9 +154,10 @@ namespace CyraRa
                 var connected = true;
                 try {
                     // The request was already sent and closed, so if the first copy never connects
-                    // back within 10s (cancellation surfaces as an AggregateException from Wait),
-                    // we answer as if nothing was shown rather than hang.
-                    readerPipe.WaitForConnectionAsync(cts.Token).Wait();
+                    // back within 10s (Wait stops on the token with an OperationCanceledException,
+                    // as the wait for the connection itself cannot be aborted), we answer as if
+                    // nothing was shown rather than hang.
+                    readerPipe.WaitForConnectionAsync(cts.Token).Wait(cts.Token);
                 } catch (Exception) {
                     responseString = JsonConvert.SerializeObject(
                         new { didClickOnClose = false, afterShow = false });
@@ -232,8 +233,9 @@ namespace CyraRa
                         // the UI thread.
                         var notification = JsonConvert.DeserializeObject<PipeRequest>(content);
                         // Returns at once after scheduling, so the loop can accept the next
-                        // request while this notification is still open.
-                        showNotificationAndWriteResponse(notification);
+                        // request while this notification is still open. A copy with empty input
+                        // sends nothing, which reads as null and shows nothing.
+                        if (notification != null) showNotificationAndWriteResponse(notification);
 
                         readerPipe.Close();
                     }
@@ -257,8 +259,12 @@ namespace CyraRa
                     using (var pipeWriter = new NamedPipeClientStream(".", content.ResponsePipe,
                                PipeDirection.Out)) {
                         // If the requester has already given up after its 10s wait, this connect
-                        // times out and the throw happens inside the subscription.
-                        pipeWriter.Connect(750 /*ms*/);
+                        // times out and there is nobody left to answer.
+                        try {
+                            pipeWriter.Connect(750 /*ms*/);
+                        } catch (TimeoutException) {
+                            return;
+                        }
 
                         var javascriptSucks = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(
                             new { didClickOnClose = didntClickClose, afterShow = true }));
