@@ -20,12 +20,9 @@ namespace CyraRa
     {
         public static Rect GetPrimaryScreenCoordinates()
         {
+            // WPF already gives the work area in device-independent units, so it is not scaled
+            // again.
             var screen = SystemParameters.WorkArea;
-            // conv is the reciprocal of the device scale, so at a scale of 1.5 a work area 1280
-            // wide becomes about 853.
-            var conv = 1 / getSystemDpi();
-
-            screen.Scale(conv, conv);
             return screen;
         }
 
