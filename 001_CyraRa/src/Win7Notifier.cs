@@ -1,10 +1,10 @@
 /*
  * Shows notifications in a WPF window that runs on a dedicated STA thread, and brings another
  * process's main window forward when a notification is clicked. The first instance starts that
- * thread and one Application that all instances share, while later instances create their windows
- * on its dispatcher. The initialized task completes once this instance's window exists, and
- * ShowNotification waits for it before touching the window. Dispose closes only this instance's
- * window.
+ * thread and one Application that all instances share, which keeps running when their windows
+ * close, while later instances create their windows on its dispatcher once it exists. The
+ * initialized task completes once this instance's window is shown, and ShowNotification and
+ * Dispose wait for it before touching the window. Dispose closes only this instance's window.
  */
 using System;
 using System.Linq;
@@ -23,11 +23,16 @@ namespace CyraRa
     {
         private NotificationListView window;
         /// <summary>
-        /// Shared by all instances, and its null check decides whether a constructor must start the
-        /// UI thread.
+        /// Shared by all instances; the first constructor, the one that sets started, starts the UI
+        /// thread that creates it.
         /// </summary>
         private static System.Windows.Application app = null;
         private static Thread mainThread;
+        private static int started;
+        /// <summary>
+        /// Completes once app is assigned, so later constructors wait for it instead of reading null.
+        /// </summary>
+        private static readonly TaskCompletionSource<bool> appCreated = new TaskCompletionSource<bool>();
         /// <summary>
         /// Completes after window is assigned, so calls that arrive before the dispatcher has run
         /// the setup wait instead of using a null window.
@@ -41,22 +46,24 @@ namespace CyraRa
             var tcs = new TaskCompletionSource<bool>();
             initialized = tcs.Task;
             // The first time, we need to run the main window
-            if (app == null)
+            if (Interlocked.Exchange(ref started, 1) == 0)
             {
                 mainThread = new Thread(() =>
                 {
                     window = new NotificationListView();
                     app = new System.Windows.Application();
+                    // Closing every window must not end the application, as it cannot be created
+                    // again for the notifiers that follow.
+                    app.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                     app.MainWindow = window;
+                    appCreated.SetResult(true);
 
                     disp = Disposable.Create(() => app.Dispatcher.Invoke(() => window.Close()));
 
                     // Show is queued instead of called directly, because the dispatcher only
-                    // processes it once app.Run below starts the message loop.
-                    app.Dispatcher.InvokeAsync(() => window.Show());
-                    // The result is set before Run because Run blocks until the application shuts
-                    // down.
-                    tcs.SetResult(true);
+                    // processes it once app.Run below starts the message loop, which blocks until
+                    // the application shuts down.
+                    app.Dispatcher.InvokeAsync(() => { window.Show(); tcs.SetResult(true); });
                     app.Run();
 
                 });
@@ -67,13 +74,13 @@ namespace CyraRa
             }
             else
             {
-                app.Dispatcher.InvokeAsync(() =>
+                appCreated.Task.ContinueWith(_ => app.Dispatcher.InvokeAsync(() =>
                 {
                     window = new NotificationListView();
                     disp = Disposable.Create(() => app.Dispatcher.Invoke(() => window.Close()));
                     window.Show();
                     tcs.SetResult(true);
-                });
+                }));
             }
         }
 
@@ -109,7 +116,7 @@ namespace CyraRa
         /// </summary>
         public void Dispose()
         {
-            disp.Dispose();
+            initialized.ContinueWith(_ => disp.Dispose(), TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>
