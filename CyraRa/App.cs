@@ -20,7 +20,7 @@ using Splat;
 
 namespace CyraRa
 {
-    internal static class CopyPasteFromCoreFxRepo
+    internal static class NamedPipeServerStreamExtensions
     {
         public static Task WaitForConnectionAsync(this NamedPipeServerStream This, CancellationToken cancellationToken)
         {
@@ -231,11 +231,11 @@ namespace CyraRa
 
                         // Convert back into an HTML5 Notification, then show the notification on
                         // the UI thread.
-                        var notification = JsonConvert.DeserializeObject<PipeRequest>(content);
+                        var request = JsonConvert.DeserializeObject<PipeRequest>(content);
                         // Returns at once after scheduling, so the loop can accept the next
                         // request while this notification is still open. A copy with empty input
                         // sends nothing, which reads as null and shows nothing.
-                        if (notification != null) showNotificationAndWriteResponse(notification);
+                        if (request != null) showNotificationAndWriteResponse(request);
 
                         readerPipe.Close();
                     }
@@ -243,20 +243,20 @@ namespace CyraRa
             });
         }
 
-        void showNotificationAndWriteResponse(PipeRequest content)
+        void showNotificationAndWriteResponse(PipeRequest request)
         {
             // The notification is created on the UI thread because the view model drives WPF
             // windows.
-            Observable.Return(content.Notification, RxApp.MainThreadScheduler)
+            Observable.Return(request.Notification, RxApp.MainThreadScheduler)
                 .SelectMany(x => ViewModel.ShowNotification(x))
                 .SelectMany(x => x.Result)
                 .Subscribe(didntClickClose => {
                     // Activates the window of the process that sent the request, not this copy's
                     // parent.
-                    if (didntClickClose) WindowHelpers.ActivateWindowForProcess(content.PidToActivate);
+                    if (didntClickClose) WindowHelpers.ActivateWindowForProcess(request.PidToActivate);
 
                     // Ack back to the original caller that we're done
-                    using (var pipeWriter = new NamedPipeClientStream(".", content.ResponsePipe,
+                    using (var pipeWriter = new NamedPipeClientStream(".", request.ResponsePipe,
                                PipeDirection.Out)) {
                         // If the requester has already given up after its 10s wait, this connect
                         // times out and there is nobody left to answer.
@@ -266,9 +266,9 @@ namespace CyraRa
                             return;
                         }
 
-                        var javascriptSucks = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(
+                        var responseBytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(
                             new { didClickOnClose = didntClickClose, afterShow = true }));
-                        pipeWriter.Write(javascriptSucks, 0, javascriptSucks.Length);
+                        pipeWriter.Write(responseBytes, 0, responseBytes.Length);
                         pipeWriter.Flush();
 
                         pipeWriter.Close();
