@@ -101,10 +101,10 @@ namespace CyraRa
             ContentBackground = (Brush)new BrushConverter().ConvertFrom(model.ColumnBackground);
             HeaderBackground = (Brush)new BrushConverter().ConvertFrom(model.MenuBackground);
             Foreground = (Brush)new BrushConverter().ConvertFrom(model.TextColor);
-            System.Windows.Media.Color mailColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(model.ColumnBackground);
+            System.Windows.Media.Color columnColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(model.ColumnBackground);
             // The border is not read from the model: it is the column background colour passed
             // through HsvColorUtility.Lighten with 0.33.
-            ContentBorder = new System.Windows.Media.SolidColorBrush(HsvColorUtility.Lighten(mailColor, 0.33));
+            ContentBorder = new System.Windows.Media.SolidColorBrush(HsvColorUtility.Lighten(columnColor, 0.33));
             ScreenCorner = model.ScreenCorner;
             DisplayChoice = model.DisplayChoice;
             RequestClose = ReactiveCommand.Create();

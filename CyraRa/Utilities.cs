@@ -22,8 +22,7 @@ namespace CyraRa
         {
             // WPF already gives the work area in device-independent units, so it is not scaled
             // again.
-            var screen = SystemParameters.WorkArea;
-            return screen;
+            return SystemParameters.WorkArea;
         }
 
         public static void ActivateWindowForProcess(int processId)
@@ -40,12 +39,12 @@ namespace CyraRa
 
         public static Rect GetScreenFromProcess(int processId)
         {
-            var proc = System.Windows.Forms.Screen.FromHandle(getHandleForParent(processId));
+            var screen = System.Windows.Forms.Screen.FromHandle(getHandleForParent(processId));
             // Falls back to the primary work area when the screen lookup yields nothing usable,
             // such as an empty working area.
-            if (proc == null || proc.WorkingArea.Width == 0 || proc.WorkingArea.Height == 0) return System.Windows.SystemParameters.WorkArea;
+            if (screen == null || screen.WorkingArea.Width == 0 || screen.WorkingArea.Height == 0) return System.Windows.SystemParameters.WorkArea;
 
-            return formsRectToScreenCoordinates(proc.WorkingArea);
+            return formsRectToScreenCoordinates(screen.WorkingArea);
         }
 
         private static IntPtr getHandleForProcess(int processId)
@@ -70,8 +69,8 @@ namespace CyraRa
 
         private static IntPtr getHandleForParent(int processId)
         {
-            var proc = getHandleForProcess(processId);
-            if (proc == IntPtr.Zero)
+            var handle = getHandleForProcess(processId);
+            if (handle == IntPtr.Zero)
             {
                 // When the process has no main window, only its direct parent is tried, and the
                 // search goes no higher.
@@ -82,7 +81,7 @@ namespace CyraRa
                 }
             }
 
-            return proc;
+            return handle;
         }
 
         private static Rect formsRectToScreenCoordinates(System.Drawing.Rectangle value)

@@ -96,13 +96,11 @@ namespace CyraRa
             });
 
             // Flattens each emitted item's Result into one stream of boolean click outcomes.
-            var cts_result = obs.SelectMany(x => x.Result);
+            var clickResults = obs.SelectMany(x => x.Result);
 
             // Each outcome passes through ActivateWindowIfNecessary, and ToTask completes with the
             // last value once the stream ends.
-            var result = await cts_result.Do(wasClicked => ActivateWindowIfNecessary(wasClicked)).ToTask();
-
-            return result;
+            return await clickResults.Do(wasClicked => ActivateWindowIfNecessary(wasClicked)).ToTask();
         }
 
         /// <summary>
