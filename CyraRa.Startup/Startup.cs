@@ -10,26 +10,25 @@ public class Startup
 {
 	public async Task<object> Invoke(object args)
 	{
-		Func<object, Task<object>> result;
+		Func<object, Task<object>> notify;
 		try
 		{
 			INotifier notifier = new Win7Notifier();
-			result = async delegate (object opts)
+			notify = async delegate (object opts)
 			{
-				object result2;
+				object reply;
 				if (opts != null)
 				{
-					bool flag = await notifier.ShowNotification((string)opts);
-					result2 = flag;
+					reply = await notifier.ShowNotification((string)opts);
 				}
 				else
 				{
 					notifier.Dispose();
-					result2 = null;
+					reply = null;
 				}
-				return result2;
+				return reply;
 			};
-			return result;
+			return notify;
 		}
 		catch (Exception ex)
 		{
